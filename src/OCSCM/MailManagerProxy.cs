@@ -1,0 +1,48 @@
+using System;
+using System.Net.Mail;
+using System.Net;
+using System.Windows.Forms;
+
+namespace OCSCM
+{
+    public class MailManagerProxy : MailManager.IMailManager
+    {
+        public void SendMail(string mailBody)
+        {
+
+        }
+        /// <summary>
+        /// The subject, body and recipients arguments do not shape the message as built here; the
+        /// recipients are joined into one string by ToString before being added.
+        /// </summary>
+        public byte SendMail(MailAddressCollection recipients, string senderName, string subject, 
+            string body, string mailServer, string userName, string password)
+        {
+            MailMessage message = new MailMessage();
+            // userName serves both as the sender address and as the SMTP login, so it must be a
+            // valid e-mail address or the MailAddress constructor throws before the try.
+            message.From = new MailAddress(userName, senderName);
+            message.Subject = "OCSCM Notification";
+            message.To.Add(recipients.ToString());
+            message.Body = "Any messages";
+            SmtpClient smtpClient = new SmtpClient(mailServer);
+            smtpClient.UseDefaultCredentials = false;
+            smtpClient.Credentials = new NetworkCredential(userName, password);
+            try
+            {
+                smtpClient.Send(message);
+                MessageBox.Show("Notification email sent successfully", "OCSCM",
+                    MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return 0; //"Notification email sent successfully"
+            }
+            catch (Exception)
+            {
+                // Failures also return 0, so callers cannot tell success from failure by the code
+                // alone.
+                MessageBox.Show("Error in sending notification mail", "OCSCM",
+                    MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return 0;
+            }
+        }
+    }
+}
