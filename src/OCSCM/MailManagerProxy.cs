@@ -9,11 +9,11 @@ namespace OCSCM
     {
         public void SendMail(string mailBody)
         {
-
+            new ContactManager.ContactManagerProxy().SendMail(mailBody);
         }
         /// <summary>
-        /// The subject, body and recipients arguments do not shape the message as built here; the
-        /// recipients are joined into one string by ToString before being added.
+        /// Sends the subject and body to the recipients, which are joined into one string by
+        /// ToString before being added.
         /// </summary>
         public byte SendMail(MailAddressCollection recipients, string senderName, string subject, 
             string body, string mailServer, string userName, string password)
@@ -22,9 +22,9 @@ namespace OCSCM
             // userName serves both as the sender address and as the SMTP login, so it must be a
             // valid e-mail address or the MailAddress constructor throws before the try.
             message.From = new MailAddress(userName, senderName);
-            message.Subject = "OCSCM Notification";
+            message.Subject = subject;
             message.To.Add(recipients.ToString());
-            message.Body = "Any messages";
+            message.Body = body;
             SmtpClient smtpClient = new SmtpClient(mailServer);
             smtpClient.UseDefaultCredentials = false;
             smtpClient.Credentials = new NetworkCredential(userName, password);

@@ -4,7 +4,6 @@ namespace OCSCM
     using System.CodeDom.Compiler;
     using System.Drawing;
     using Microsoft.ManagementConsole;
-    using ocscm;
     using Action = Microsoft.ManagementConsole.Action;
 
     /// <summary>

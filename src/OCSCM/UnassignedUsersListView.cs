@@ -37,7 +37,7 @@ namespace OCSCM
             Mode = MmcListViewMode.LargeIcon;
 
             //Add refresh action to results page on the right pane
-            ActionsPaneItems.Add(new Microsoft.ManagementConsole.Action("Refresh", "", -1,"Refresh"));
+            ModeActionsPaneItems.Add(new Microsoft.ManagementConsole.Action("Refresh", "", -1,"Refresh"));
         }
 
 

@@ -10,7 +10,7 @@ namespace OCSCM.PL
     /// <summary>
     /// Form for selecting an LCS domain address
     /// </summary>
-    public class DomainsAddressForm : Form
+    public class EnableOCSUserForm : Form
     {
         #region Controls
 
@@ -29,7 +29,7 @@ namespace OCSCM.PL
         /// <summary>
         /// Selected LCS domain address
         /// </summary>
-        public string LCSdomainAddress
+        public string OCSdomainAddress
         {
             get
             {
@@ -51,9 +51,18 @@ namespace OCSCM.PL
         /// <summary>
         /// Constructor
         /// </summary>
-        public DomainsAddressForm()
+        public EnableOCSUserForm()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Offers the given domain addresses for enabling the named user.
+        /// </summary>
+        public EnableOCSUserForm(string userCN, ArrayList domainsAddress) : this()
+        {
+            this.Text = userCN;
+            LCSDomainAddresscomboBox.DataSource = domainsAddress;
         }
         #endregion
 
@@ -63,11 +72,12 @@ namespace OCSCM.PL
 
         /// <summary>
         /// Stores the combo text as the result; with a DropDownList this is the selected item, or
-        /// empty if the list is empty. The dialog result is not set here.
+        /// empty if the list is empty. The dialog answers OK.
         /// </summary>
         private void _okButton_Click(object sender, EventArgs e)
         {
             this._LCSdomainAddress = LCSDomainAddresscomboBox.Text.ToString();
+            this.DialogResult = DialogResult.OK;
             this.Close();
         }
 
@@ -83,11 +93,13 @@ namespace OCSCM.PL
         }
 
         /// <summary>
-        /// The list is loaded on each form load, so it reflects current directory data.
+        /// Unless the caller gave the list, it is loaded on each form load, so it reflects current
+        /// directory data.
         /// </summary>
         private void DomainsAddressForm_Load(object sender, EventArgs e)
         {
-            GetAllLCSDomainAddress();
+            if (LCSDomainAddresscomboBox.DataSource == null)
+                GetAllLCSDomainAddress();
         }
         #endregion
         #endregion

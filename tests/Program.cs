@@ -1,0 +1,11 @@
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace OCSCM.Tests
+{
+    public static class Program
+    {
+        public static void Main()
+        {
+        }
+    }
+}
