@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Microsoft.ManagementConsole;
+using Xunit;
 
 namespace OCSCM.Tests
 {
@@ -12,6 +13,9 @@ namespace OCSCM.Tests
     public abstract class Fixture : IDisposable
     {
         protected readonly string Folder = Path.Combine(Path.GetTempPath(), "ocscm-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>Answers every dialog the test opens; a test adds its own answers.</summary>
+        protected readonly Dialogs Dialogs = new Dialogs();
 
         protected Fixture()
         {
@@ -30,11 +34,18 @@ namespace OCSCM.Tests
             get { return File.ReadAllText(Path.Combine(Folder, "server.txt")); }
         }
 
-        /// <summary>Opens the snap-in, answering what its opening shows.</summary>
         protected static ConsoleHost Open()
         {
-            using (new Dialogs())
-                return new ConsoleHost(typeof(OCSContactManagerSnapIn));
+            return new ConsoleHost(typeof(OCSContactManagerSnapIn));
+        }
+
+        /// <summary>Adds a contact list group with members, as the Assign job leaves it in the directory.</summary>
+        protected static void Group(string name, params string[] members)
+        {
+            ContactManager.ContactManagerProxy proxy = new ContactManager.ContactManagerProxy();
+            Assert.True(proxy.ValidateDomain() && proxy.AddGroup(name));
+            foreach (string member in members)
+                Assert.True(proxy.AddUserToContactGroup(member, name));
         }
 
         protected static ScopeNode Child(ScopeNode node, string name)
@@ -42,11 +53,10 @@ namespace OCSCM.Tests
             return node.Children.Cast<ScopeNode>().Single(n => n.DisplayName == name);
         }
 
-        /// <summary>Selects a node under the root, answering what its view shows.</summary>
-        protected static MmcListView Show(ConsoleHost host, string name, Dialogs dialogs = null)
+        /// <summary>Selects a node under the root.</summary>
+        protected static MmcListView Show(ConsoleHost host, string name)
         {
-            using (Dialogs own = dialogs == null ? new Dialogs() : null)
-                host.Select(Child(host.SnapIn.RootNode, name));
+            host.Select(Child(host.SnapIn.RootNode, name));
             return (MmcListView)host.View;
         }
 
@@ -57,6 +67,7 @@ namespace OCSCM.Tests
 
         public void Dispose()
         {
+            Dialogs.Dispose();
             Directory.Delete(Folder, true);
         }
     }
