@@ -16,9 +16,15 @@ namespace Microsoft.ManagementConsole
             SnapIn = (SnapIn)Activator.CreateInstance(snapInType, true);
         }
 
-        /// <summary>Loads the snap-in class that an assembly marks with SnapInSettings.</summary>
+        /// <summary>Loads the snap-in class that an assembly marks with SnapInSettings; its folder serves its references.</summary>
         public static ConsoleHost Load(string assemblyPath)
         {
+            string folder = Path.GetDirectoryName(Path.GetFullPath(assemblyPath));
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
+            {
+                string file = Path.Combine(folder, new AssemblyName(e.Name).Name + ".dll");
+                return File.Exists(file) ? Assembly.LoadFrom(file) : null;
+            };
             Assembly assembly = Assembly.LoadFrom(Path.GetFullPath(assemblyPath));
             Type type = assembly.GetTypes().First(t => typeof(SnapIn).IsAssignableFrom(t)
                 && t.GetCustomAttributes(typeof(SnapInSettingsAttribute), false).Length > 0);
