@@ -9,7 +9,7 @@ namespace OCSCM.Tests
     /// <summary>
     /// Answers the dialogs and message boxes that a tested path opens, as the administrator would,
     /// and records their texts: a Windows Forms timer that looks for open modal forms. A message box
-    /// that no rule names is answered OK.
+    /// that no rule names is answered OK; the rule added last wins.
     /// </summary>
     public sealed class Dialogs : IDisposable
     {
@@ -51,16 +51,23 @@ namespace OCSCM.Tests
                 FieldInfo body = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                 string text = body != null ? (string)body.GetValue(form) : form.Text;
                 Shown.Add(text);
-                KeyValuePair<Func<Form, string, bool>, Func<Form, DialogResult>> rule = _rules.FirstOrDefault(r => r.Key(form, text));
-                DialogResult answer = rule.Value != null ? rule.Value(form) : DialogResult.OK;
-                if (answer != DialogResult.None && !form.IsDisposed)
-                    form.DialogResult = answer;
+                KeyValuePair<Func<Form, string, bool>, Func<Form, DialogResult>> rule = _rules.LastOrDefault(r => r.Key(form, text));
+                // Worked after this tick, so that the timer can answer what the work opens.
+                form.BeginInvoke((MethodInvoker)delegate
+                {
+                    DialogResult answer = rule.Value != null ? rule.Value(form) : DialogResult.OK;
+                    if (answer != DialogResult.None && !form.IsDisposed)
+                        form.DialogResult = answer;
+                });
             }
         }
 
+        /// <summary>Stops answering and disposes the closed dialogs, which the snap-in leaves to the finalizer.</summary>
         public void Dispose()
         {
             _timer.Dispose();
+            foreach (Form form in _handled)
+                form.Dispose();
         }
 
         /// <summary>Sets a named text box of a form or control.</summary>

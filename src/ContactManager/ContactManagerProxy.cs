@@ -505,8 +505,8 @@ namespace ContactManager
             //Get groups users count
             List<OCSUser> groupMembers = GetContactListUsers();
 
-            // With one member or fewer the server and directory steps are skipped, and the method
-            // still reports success.
+            // With one member or fewer there is no other member to update on the server, so only
+            // the directory move is made.
             if (groupMembers != null && groupMembers.Count >1)
             {
 
@@ -553,11 +553,11 @@ namespace ContactManager
                 {
                     MessageBox.Show("("+numberOfExceptionGroupMembers +") OCS Users have aready the maximum number of groups, so system can't add this user to their contact list ", "OCS Contact Manager", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
                 }
+            }
 
-                if (!new ADProxy().MoveOCSUser(user, oldGroup, newGroup))
-                {
-                    return false;
-                }
+            if (!new ADProxy().MoveOCSUser(user, oldGroup, newGroup))
+            {
+                return false;
             }
 
             return true;
