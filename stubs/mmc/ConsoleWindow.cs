@@ -23,6 +23,7 @@ namespace Mmc
         private readonly ToolStrip _actions = new ToolStrip { Dock = DockStyle.Right, LayoutStyle = ToolStripLayoutStyle.VerticalStackWithOverflow, AutoSize = false, Width = 200, GripStyle = ToolStripGripStyle.Hidden };
         private readonly ToolStripMenuItem _viewMenu = new ToolStripMenuItem("&View");
         private readonly HashSet<ScopeNode> _expanded = new HashSet<ScopeNode>();
+        private Microsoft.ManagementConsole.View _shownView;
         private bool _syncing;
 
         public ConsoleWindow(ConsoleHost host, string title)
@@ -135,8 +136,10 @@ namespace Mmc
             {
                 MmcListViewOptions options = ((MmcListViewDescription)_host.ViewDescription).Options;
                 _list.MultiSelect = (options & MmcListViewOptions.SingleSelect) == 0;
-                _list.View = view.Mode == MmcListViewMode.Report ? View.Details : view.Mode == MmcListViewMode.List ? View.List
-                    : view.Mode == MmcListViewMode.SmallIcon ? View.SmallIcon : View.LargeIcon;
+                // The view's own mode when it is first shown; after that the mode the user chose stays.
+                if (view != _shownView)
+                    _list.View = view.Mode == MmcListViewMode.Report ? View.Details : view.Mode == MmcListViewMode.List ? View.List
+                        : view.Mode == MmcListViewMode.SmallIcon ? View.SmallIcon : View.LargeIcon;
                 foreach (MmcListViewColumn column in view.Columns)
                     _list.Columns.Add(column.Title, column.Width);
                 if ((options & MmcListViewOptions.ExcludeScopeNodes) == 0)
@@ -150,6 +153,7 @@ namespace Mmc
                 }
             }
             _list.EndUpdate();
+            _shownView = view;
             if (view != null && view.SelectedNodes.Any(n => !view.ResultNodes.Contains(n)))
                 SelectResults();
         }
