@@ -158,11 +158,5 @@ namespace OCSCM.Tests
             Assert.All(view.ResultNodes, node => Assert.Equal("", node.SubItemDisplayNames[0]));
         }
 
-        private MmcListView OpenGroup(ConsoleHost host, string name)
-        {
-            Show(host, "Contact List");
-            host.Select(Child(host.SelectedNode, name));
-            return (MmcListView)host.View;
-        }
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Microsoft.ManagementConsole;
 using Xunit;
+using Action = Microsoft.ManagementConsole.Action;
 
 namespace OCSCM.Tests
 {
@@ -48,6 +49,16 @@ namespace OCSCM.Tests
                 Assert.True(proxy.AddUserToContactGroup(member, name));
         }
 
+        /// <summary>Fills in the four mail settings, naming the mail server on 127.0.0.1.</summary>
+        protected static void MailSettings()
+        {
+            ContactManager.ContactManagerProxy proxy = new ContactManager.ContactManagerProxy();
+            proxy.SetItemValue(ContactManager.AdObject.MailServerIP, "127.0.0.1");
+            proxy.SetItemValue(ContactManager.AdObject.MailAccountName, "ocscm@contoso.test");
+            proxy.SetItemValue(ContactManager.AdObject.MailAccountPassword, "secret");
+            proxy.SetItemValue(ContactManager.AdObject.MailSenderName, "Contact Manager");
+        }
+
         protected static ScopeNode Child(ScopeNode node, string name)
         {
             return node.Children.Cast<ScopeNode>().Single(n => n.DisplayName == name);
@@ -58,6 +69,29 @@ namespace OCSCM.Tests
         {
             host.Select(Child(host.SnapIn.RootNode, name));
             return (MmcListView)host.View;
+        }
+
+        /// <summary>Selects a group node under Contact List.</summary>
+        protected static MmcListView OpenGroup(ConsoleHost host, string name)
+        {
+            Show(host, "Contact List");
+            host.Select(Child(host.SelectedNode, name));
+            return (MmcListView)host.View;
+        }
+
+        /// <summary>Finds an action by name, in action groups too.</summary>
+        protected static Action Action(ActionsPaneItemCollection items, string name)
+        {
+            foreach (ActionsPaneExtendedItem item in items)
+            {
+                if (item.DisplayName == name && item is Action)
+                    return (Action)item;
+                ActionGroup group = item as ActionGroup;
+                Action inside = group == null ? null : Action(group.Items, name);
+                if (inside != null)
+                    return inside;
+            }
+            return null;
         }
 
         protected static string[] Names(MmcListView view)

@@ -104,10 +104,7 @@ namespace OCSCM.Tests
         public void MailManagerSendsTheBodyToEveryMember()
         {
             Group("Sales", "Alice Smith", "Bob Jones");
-            _proxy.SetItemValue(AdObject.MailServerIP, "127.0.0.1");
-            _proxy.SetItemValue(AdObject.MailAccountName, "ocscm@contoso.test");
-            _proxy.SetItemValue(AdObject.MailAccountPassword, "secret");
-            _proxy.SetItemValue(AdObject.MailSenderName, "Contact Manager");
+            MailSettings();
 
             using (SmtpSink mail = new SmtpSink())
             {

@@ -43,7 +43,7 @@ namespace OCSCM.Tests
             MmcListView view = Show(host, "Unassigned Users");
             host.SelectResults(view.ResultNodes.Single(n => n.DisplayName == "Bob Jones"));
 
-            host.Invoke(SnapInJobTests.Action(host.SelectionActions, "Sales"));
+            host.Invoke(Action(host.SelectionActions, "Sales"));
 
             Assert.True(Dialogs.Saw("(1) OCS Users have aready the maximum number of groups"));
             Assert.True(Dialogs.Saw("' Bob Jones ' assigned to 'Sales' successfully"));
@@ -96,10 +96,7 @@ namespace OCSCM.Tests
             _proxy.SendMail("Not sent");
             Assert.True(Dialogs.Saw("some mail configuration items is not set correctly"));
 
-            _proxy.SetItemValue(AdObject.MailServerIP, "127.0.0.1");
-            _proxy.SetItemValue(AdObject.MailAccountName, "ocscm@contoso.test");
-            _proxy.SetItemValue(AdObject.MailAccountPassword, "secret");
-            _proxy.SetItemValue(AdObject.MailSenderName, "Contact Manager");
+            MailSettings();
             _proxy.SendMail("Not sent");
             Assert.True(Dialogs.Saw("Error in sending notification mail"));
         }

@@ -19,7 +19,7 @@ namespace OCSCM.Tests
             Show(host, "Contact List");
 
             Assert.Equal(new[] { "Sales", "Marketing" }, host.SelectedNode.Children.Cast<ScopeNode>().Select(n => n.DisplayName));
-            Assert.IsType<GrouptListView>(Activator(host.SelectedNode.Children[0]));
+            Assert.Equal(typeof(GrouptListView), ((MmcListViewDescription)host.SelectedNode.Children[0].ViewDescriptions[0]).ViewType);
         }
 
         [Fact]
@@ -117,11 +117,7 @@ namespace OCSCM.Tests
         {
             ConsoleHost host = Open();
             Group("Sales", "Alice Smith", "Bob Jones");
-            ContactManager.ContactManagerProxy proxy = new ContactManager.ContactManagerProxy();
-            proxy.SetItemValue(ContactManager.AdObject.MailServerIP, "127.0.0.1");
-            proxy.SetItemValue(ContactManager.AdObject.MailAccountName, "ocscm@contoso.test");
-            proxy.SetItemValue(ContactManager.AdObject.MailAccountPassword, "secret");
-            proxy.SetItemValue(ContactManager.AdObject.MailSenderName, "Contact Manager");
+            MailSettings();
             MmcListView view = OpenGroup(host, "Sales");
             host.SelectResults(view.ResultNodes[1]);
             Dialogs.On("Are you sure you want to delete ' Bob Jones ' ?", DialogResult.Yes).On("Do you like to send", DialogResult.Yes);
@@ -207,30 +203,5 @@ namespace OCSCM.Tests
             Assert.Contains("dn: CN=Mail Account Name,CN=Configurations Values,CN=OCSConfigurations,DC=contoso,DC=test\nobjectClass: top\nobjectClass: container\nproxyAddresses: ocscm@contoso.test", DirectoryText);
         }
 
-        private MmcListView OpenGroup(ConsoleHost host, string name)
-        {
-            Show(host, "Contact List");
-            host.Select(Child(host.SelectedNode, name));
-            return (MmcListView)host.View;
-        }
-
-        private static object Activator(ScopeNode node)
-        {
-            return System.Activator.CreateInstance(((MmcListViewDescription)node.ViewDescriptions[0]).ViewType);
-        }
-
-        internal static Action Action(ActionsPaneItemCollection items, string name)
-        {
-            foreach (ActionsPaneExtendedItem item in items)
-            {
-                if (item.DisplayName == name && item is Action)
-                    return (Action)item;
-                ActionGroup group = item as ActionGroup;
-                Action inside = group == null ? null : Action(group.Items, name);
-                if (inside != null)
-                    return inside;
-            }
-            return null;
-        }
     }
 }
