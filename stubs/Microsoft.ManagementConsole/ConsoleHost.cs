@@ -54,7 +54,6 @@ namespace Microsoft.ManagementConsole
                 return;
             View view = (View)Activator.CreateInstance(listDescription.ViewType, true);
             view.ScopeNode = node;
-            view.ViewDescription = listDescription;
             View = view;
             view.OnInitialize(new AsyncStatus());
             view.OnShow();

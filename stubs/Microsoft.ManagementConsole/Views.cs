@@ -118,7 +118,6 @@ namespace Microsoft.ManagementConsole
         }
 
         public ScopeNode ScopeNode { get; internal set; }
-        public ViewDescription ViewDescription { get; internal set; }
         public ActionsPaneItemCollection ActionsPaneItems { get; private set; }
         public ActionsPaneItemCollection ModeActionsPaneItems { get; private set; }
         public SelectionData SelectionData { get; private set; }

@@ -214,7 +214,7 @@ namespace Mmc
             PropertySheet sheet = _host.Properties();
             if (sheet == null)
                 return;
-            using (Form form = new Form { Text = "Properties", FormBorderStyle = FormBorderStyle.FixedDialog, MinimizeBox = false, MaximizeBox = false, ClientSize = new Size(420, 220) })
+            using (Form form = new Form { Text = "Properties", StartPosition = FormStartPosition.CenterParent, FormBorderStyle = FormBorderStyle.FixedDialog, MinimizeBox = false, MaximizeBox = false, ClientSize = new Size(420, 220) })
             {
                 TabControl tabs = new TabControl { Location = new Point(6, 6), Size = new Size(408, 170) };
                 foreach (PropertyPage page in sheet.Pages)
