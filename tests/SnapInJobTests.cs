@@ -177,7 +177,7 @@ namespace OCSCM.Tests
         }
 
         [Fact]
-        public void ConfigurationShowsTheMailSettingsWithThePasswordMasked()
+        public void ConfigurationShowsTheMailSettingsWithThePasswordMaskedAndRefreshes()
         {
             ConsoleHost host = Open();
             new ContactManager.ContactManagerProxy().SetItemValue(ContactManager.AdObject.MailAccountPassword, "secret");
@@ -186,6 +186,11 @@ namespace OCSCM.Tests
 
             Assert.Equal(new[] { "Mail Server IP", "Mail Account Name", "Mail Account Password", "Mail Sender Name" }, Names(view));
             Assert.Equal("•••••••••", view.ResultNodes[2].SubItemDisplayNames[0]);
+            new ContactManager.ContactManagerProxy().SetItemValue(ContactManager.AdObject.MailSenderName, "Contact Manager");
+
+            host.Invoke(Action(view.ActionsPaneItems, "Refresh"));
+
+            Assert.Equal("Contact Manager", view.ResultNodes[3].SubItemDisplayNames[0]);
         }
 
         [Fact]

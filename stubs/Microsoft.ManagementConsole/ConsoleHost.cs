@@ -80,19 +80,17 @@ namespace Microsoft.ManagementConsole
         public void Invoke(Action action)
         {
             AsyncStatus status = new AsyncStatus();
+            System.Action<Action, AsyncStatus> target =
+                SelectedNode.ActionsPaneItems.Holds(action) ? SelectedNode.OnAction
+                : View == null ? null
+                : View.ActionsPaneItems.Holds(action) ? View.OnAction
+                : View.ModeActionsPaneItems.Holds(action) ? View.OnModeAction
+                : SelectionActions.Holds(action) ? View.OnSelectionAction
+                : (System.Action<Action, AsyncStatus>)null;
+            if (target == null)
+                throw new InvalidOperationException("The action is not offered here.");
             action.RaiseTriggered();
-            if (SelectedNode.ActionsPaneItems.Holds(action))
-                SelectedNode.OnAction(action, status);
-            else if (View == null)
-                throw new InvalidOperationException("The action is not offered here.");
-            else if (View.ActionsPaneItems.Holds(action))
-                View.OnAction(action, status);
-            else if (View.ModeActionsPaneItems.Holds(action))
-                View.OnModeAction(action, status);
-            else if (SelectionActions.Holds(action))
-                View.OnSelectionAction(action, status);
-            else
-                throw new InvalidOperationException("The action is not offered here.");
+            target(action, status);
         }
 
         /// <summary>The standard verbs of the selection, or of the node when nothing is selected.</summary>
