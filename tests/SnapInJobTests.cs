@@ -177,6 +177,21 @@ namespace OCSCM.Tests
         }
 
         [Fact]
+        public void AssignOffersANewGroupWhenThereIsNone()
+        {
+            ConsoleHost host = Open();
+            MmcListView view = Show(host, "Unassigned Users");
+            host.SelectResults(view.ResultNodes[0]);
+            Dialogs.On<NewGroupForm>(f => { Dialogs.Type(f, "_newGroupTextBox", "Sales"); Dialogs.Click(f, "_okButton"); return DialogResult.None; });
+
+            host.Invoke(Action(host.SelectionActions, "New Group"));
+
+            Assert.True(Dialogs.Saw("'Sales' is created successfully"));
+            Assert.True(Dialogs.Saw("' Alice Smith ' assigned to 'Sales' successfully"));
+            Assert.Contains("dn: CN=Alice Smith,CN=Sales,CN=Public Contact List", DirectoryText);
+        }
+
+        [Fact]
         public void ConfigurationShowsTheMailSettingsWithThePasswordMaskedAndRefreshes()
         {
             ConsoleHost host = Open();
