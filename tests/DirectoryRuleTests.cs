@@ -148,6 +148,7 @@ namespace OCSCM.Tests
         public void ADamagedConfigurationIsRebuilt()
         {
             ConsoleHost host = Open();
+            Group("Sales", "Alice Smith");
             _proxy.SetItemValue(AdObject.MailSenderName, "Contact Manager");
             new ADProxy().Delete("Mail Server IP", AdObjects.ConfigurationValuesPath);
 
@@ -156,6 +157,8 @@ namespace OCSCM.Tests
             Assert.True(Dialogs.Saw("Some configuration values are empty,please insert them to make system work correctly"));
             Assert.Equal(4, view.ResultNodes.Count);
             Assert.All(view.ResultNodes, node => Assert.Equal("", node.SubItemDisplayNames[0]));
+            Assert.Equal("Sales", Assert.Single(_proxy.GetContactListGroups()).Name);
+            Assert.Equal(1, _proxy.GetContactListGroupUsersCount("Sales"));
         }
 
     }

@@ -867,9 +867,9 @@ namespace ContactManager
             //Delete and insert it into the right way
             if (searchResults.Count != 4)
             {
-                // Any count other than four is treated as damaged. The container is deleted and
-                // recreated, so existing values are lost and the user is asked to enter them
-                // again.
+                // Any count other than four is treated as damaged. The configuration-values
+                // container is deleted and recreated, so existing values are lost and the user is
+                // asked to enter them again; the public contact list stays.
                 new ADProxy().DeleteConfiguration();
          
                 if (new ADProxy().CreateOCSConfigurations())

@@ -601,7 +601,7 @@ namespace DAL.AD
         {
             try
             {
-                new DirectoryEntry(AdObjects.OCSConfigurationsPath).DeleteTree();
+                new DirectoryEntry(AdObjects.ConfigurationValuesPath).DeleteTree();
                 return true;
             }
             catch (System.Runtime.InteropServices.COMException comException)
