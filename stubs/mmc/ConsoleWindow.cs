@@ -129,12 +129,12 @@ namespace Mmc
             _message.Text = message == null ? "" : message.Title + Environment.NewLine + Environment.NewLine + message.BodyText;
             _list.Visible = view != null;
             _descriptionBar.Text = _host.View == null ? "" : _host.View.DescriptionBarText;
-            _viewMenu.Enabled = view != null && (((MmcListViewDescription)_host.ViewDescription).Options & MmcListViewOptions.AllowUserInitiatedModeChanges) != 0;
+            MmcListViewOptions options = view == null ? MmcListViewOptions.None : ((MmcListViewDescription)_host.ViewDescription).Options;
+            _viewMenu.Enabled = view != null && (options & MmcListViewOptions.AllowUserInitiatedModeChanges) != 0;
             _list.BeginUpdate();
             _list.Clear();
             if (view != null)
             {
-                MmcListViewOptions options = ((MmcListViewDescription)_host.ViewDescription).Options;
                 _list.MultiSelect = (options & MmcListViewOptions.SingleSelect) == 0;
                 // The view's own mode when it is first shown; after that the mode the user chose stays.
                 if (view != _shownView)
