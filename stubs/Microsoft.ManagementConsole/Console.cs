@@ -15,7 +15,14 @@ namespace Microsoft.ManagementConsole.Advanced
 
         public DialogResult ShowDialog(Form form)
         {
-            return form.ShowDialog(Owner);
+            DialogResult result = form.ShowDialog(Owner);
+            // Mono leaves a closed dialog, and the message boxes it showed, owned by their owners.
+            // Finalized together, one form's Dispose would lay out the other on the finalizer
+            // thread with its fonts gone and end the process, so release them here.
+            foreach (Form owned in form.OwnedForms)
+                owned.Owner = null;
+            form.Owner = null;
+            return result;
         }
 
         public DialogResult ShowDialog(MessageBoxParameters parameters)
