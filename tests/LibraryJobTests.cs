@@ -45,6 +45,7 @@ namespace OCSCM.Tests
         [Fact]
         public void ContactListQueriesSeeGroupsMembersAndTheirInstances()
         {
+            Assert.Empty(_proxy.GetContactListTEST());
             Group("Sales", "Alice Smith", "Bob Jones");
             Group("Marketing");
 

@@ -169,9 +169,12 @@ namespace ContactManager
             }
 
               // The last group is only closed after the loop, because no following header triggers
-              // its flush.
-              ocsGroup.OCSUsers=ocsUsers ;
-              ocsGroups.Add(ocsGroup);
+              // its flush; with no group at all the list stays empty.
+              if (ocsGroup != null)
+              {
+                  ocsGroup.OCSUsers=ocsUsers ;
+                  ocsGroups.Add(ocsGroup);
+              }
             return ocsGroups ;
         }
 
