@@ -28,8 +28,7 @@ namespace OCSCM.Tests
         [Fact]
         public void AMissingServerPoolLeavesTheRootEmpty()
         {
-            File.WriteAllText(Path.Combine(Folder, "directory.txt"), File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "directory-seed.txt"))
-                .Replace("dn: CN=pool01,", "dn: CN=pool01,CN=Retired,"));
+            Seed("dn: CN=pool01,", "dn: CN=pool01,CN=Retired,");
 
             ConsoleHost host = Open();
 
@@ -108,6 +107,7 @@ namespace OCSCM.Tests
         [Fact]
         public void ADisabledMemberIsReenabledOnNo()
         {
+            Seed("egreen@contoso.test\nuserAccountControl: 514", "egreen@contoso.test\nuserAccountControl: 66050");
             ConsoleHost host = Open();
             Group("Sales", "Erin Green");
             Dialogs.On("his account is disabled in Active Directory", DialogResult.No);
@@ -116,6 +116,7 @@ namespace OCSCM.Tests
 
             Assert.True(Dialogs.Saw("'Erin Green' account is enabled successfully in Active Directory"));
             Assert.True(_proxy.GetUserDetails("Erin Green").Enable);
+            Assert.Contains("userAccountControl: 66048", DirectoryText);
         }
 
         [Fact]

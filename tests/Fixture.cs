@@ -35,6 +35,13 @@ namespace OCSCM.Tests
             get { return File.ReadAllText(Path.Combine(Folder, "server.txt")); }
         }
 
+        /// <summary>Starts the directory from the seed with one piece of its text replaced.</summary>
+        protected void Seed(string text, string replacement)
+        {
+            File.WriteAllText(Path.Combine(Folder, "directory.txt"),
+                File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "directory-seed.txt")).Replace(text, replacement));
+        }
+
         protected static ConsoleHost Open()
         {
             return new ConsoleHost(typeof(OCSContactManagerSnapIn));

@@ -29,6 +29,9 @@ namespace OCSCM.Tests
             Assert.NotNull(_proxy.GetUserInstanceID(frank.Sip));
             Assert.Contains("unicodePwd: ", DirectoryText);
             Assert.DoesNotContain("Pa55word!", DirectoryText);
+
+            Assert.True(_proxy.AddADUser("CN=Users,DC=contoso,DC=test", "Grace", "", "Hall", "Hall, Grace", "ghall", "ghall", "Pa55word!", "", false, "ghall@contoso.test"));
+            Assert.Equal(1, _proxy.IsUserExist("Hall, Grace"));
         }
 
         [Fact]

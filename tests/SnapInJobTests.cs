@@ -138,16 +138,17 @@ namespace OCSCM.Tests
         [Fact]
         public void UnassignedUsersListsTheDirectoryUsersOutsideTheContactList()
         {
+            Seed("CN=David Brown,", "CN=Brown\\, David (IT),");
             ConsoleHost host = Open();
             MmcListView view = Show(host, "Unassigned Users");
-            Assert.Equal(new[] { "Alice Smith", "Bob Jones", "Carol White", "David Brown" }, Names(view));
+            Assert.Equal(new[] { "Alice Smith", "Bob Jones", "Carol White", "Brown, David (IT)" }, Names(view));
             Assert.Equal("4 users", view.DescriptionBarText);
-            Group("Sales", "Alice Smith");
+            Group("Sales", "Alice Smith", "Brown, David (IT)");
 
             host.Invoke(Action(view.ModeActionsPaneItems, "Refresh"));
 
-            Assert.Equal(new[] { "Bob Jones", "Carol White", "David Brown" }, Names(view));
-            Assert.Equal("3 users", view.DescriptionBarText);
+            Assert.Equal(new[] { "Bob Jones", "Carol White" }, Names(view));
+            Assert.Equal("2 users", view.DescriptionBarText);
         }
 
         [Fact]

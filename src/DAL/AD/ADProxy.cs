@@ -51,7 +51,7 @@ namespace DAL.AD
         public bool Delete(string objectName, string parentPath)
         {
 
-            string childPath = parentPath.Insert(7, "CN=" + objectName + ",");
+            string childPath = parentPath.Insert(7, "CN=" + EscapeDnValue(objectName) + ",");
             if (DirectoryEntry.Exists(childPath))
             {
 
@@ -128,6 +128,13 @@ namespace DAL.AD
             if (string.IsNullOrEmpty(value))
                 return value;
             return value.Replace("\\", "\\5c").Replace("*", "\\2a").Replace("(", "\\28").Replace(")", "\\29").Replace("\0", "\\00");
+        }
+
+        private static string EscapeDnValue(string value)
+        {
+            if (string.IsNullOrEmpty(value))
+                return value;
+            return value.Replace("\\", "\\\\").Replace(",", "\\,").Replace("+", "\\+").Replace("\"", "\\\"").Replace("<", "\\<").Replace(">", "\\>").Replace(";", "\\;").Replace("=", "\\=");
         }
         #endregion
 
@@ -285,7 +292,7 @@ namespace DAL.AD
             {
                 foreach (SearchResult item in result)
                 {
-                    filter += "(|(!(name=" + item.GetDirectoryEntry().Name.Remove(0, 3) + ")))";
+                    filter += "(|(!(name=" + EscapeFilterValue(item.Properties["name"][0].ToString()) + ")))";
                 }
             }
 
@@ -340,8 +347,19 @@ namespace DAL.AD
             if (user != null)
             {
                 DirectoryEntry userObject = user.GetDirectoryEntry();
-                userObject.Properties["userAccountControl"].Value = 512;
-                userObject.CommitChanges();
+                // Only the disabled bit (2) is cleared; the account's other flags stay.
+                userObject.Properties["userAccountControl"].Value = (int)userObject.Properties["userAccountControl"].Value & ~2;
+                try
+                {
+                    userObject.CommitChanges();
+                }
+                catch (System.Runtime.InteropServices.COMException comException)
+                {
+                    HandleException(comException);
+
+                    return false;
+
+                }
                 userObject.Close();
                 return true;
             }
@@ -366,7 +384,7 @@ namespace DAL.AD
         {
             try
             {
-                DirectoryEntry oldPath = new DirectoryEntry(AdObjects.PublicContactListPath.Insert(7, "CN=" + oldGroup + ",").Insert(7, "CN=" + user + ","));
+                DirectoryEntry oldPath = new DirectoryEntry(AdObjects.PublicContactListPath.Insert(7, "CN=" + oldGroup + ",").Insert(7, "CN=" + EscapeDnValue(user) + ","));
                 oldPath.MoveTo(new DirectoryEntry(AdObjects.PublicContactListPath.Insert(7, "CN=" + newGroup + ",")));
                 oldPath.CommitChanges();
                 return true;
@@ -393,13 +411,13 @@ namespace DAL.AD
 
             try
             {
-                if (!DirectoryEntry.Exists(cnFolder.Insert(7, "CN=" + userCN.Replace("\\", "\\\\").Replace("=", "\\=") + ",")))
+                if (!DirectoryEntry.Exists(cnFolder.Insert(7, "CN=" + EscapeDnValue(userCN) + ",")))
                 {
 
                     DirectoryEntry sipContact = new DirectoryEntry(cnFolder);
                     DirectoryEntries entry = sipContact.Children;
                     DirectoryEntry targetSipUser
-                        = entry.Add("CN=" + userCN, "container");
+                        = entry.Add("CN=" + EscapeDnValue(userCN), "container");
 
                     targetSipUser.CommitChanges();
 
@@ -464,7 +482,7 @@ namespace DAL.AD
                 DirectoryEntries entries = dirNode.Children;
                 try
                 {
-                    newUser = entries.Add("CN=" + displayName.Replace("\\", "\\\\").Replace("=", "\\="), "user");
+                    newUser = entries.Add("CN=" + EscapeDnValue(displayName), "user");
                 }
                 catch (System.Runtime.InteropServices.COMException comException)
                 {
@@ -488,7 +506,7 @@ namespace DAL.AD
                 }
                 newUser.Properties["displayName"].Value = displayName;
                 newUser.Properties["sAMAccountName"].Value = preLogonName;
-                newUser.Properties["userPrincipalName"].Value = logonName.Replace("\\", "\\\\").Replace("=", "\\=") + "@" + AdObjects.DomainName;
+                newUser.Properties["userPrincipalName"].Value = logonName + "@" + AdObjects.DomainName;
                 if (email != string.Empty)
                 {
                     newUser.Properties["mail"].Value = email;
@@ -541,6 +559,7 @@ namespace DAL.AD
                 catch (Exception comException)
                 {
                     HandleNewUserExceptions(comException);
+                    newUser.DeleteTree();
                     return false;
 
                 }
@@ -585,6 +604,10 @@ namespace DAL.AD
             else if (exception.GetType().Name == "COMException")
             {
                 HandleException((System.Runtime.InteropServices.COMException)exception);
+            }
+            else
+            {
+                MessageBox.Show(exception.Message, "OCS Contact Manager", MessageBoxButtons.OK, MessageBoxIcon.Stop);
             }
 
         }
