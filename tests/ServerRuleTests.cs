@@ -99,6 +99,8 @@ namespace OCSCM.Tests
             MailSettings();
             _proxy.SendMail("Not sent");
             Assert.True(Dialogs.Saw("Error in sending notification mail"));
+            Assert.NotEqual(0, new MailManagerProxy().SendMail(new System.Net.Mail.MailAddressCollection { "asmith@contoso.test" }, "Contact Manager",
+                "Subject", "Body", "127.0.0.1", "ocscm@contoso.test", "secret"));
         }
     }
 }

@@ -178,6 +178,22 @@ namespace OCSCM.Tests
         }
 
         [Fact]
+        public void AssignStopsWhenTheServerOffersNoSipDomain()
+        {
+            Seed("msRTCSIP-DefaultDomain: True", "msRTCSIP-DefaultDomain: False");
+            ConsoleHost host = Open();
+            Group("Sales", "Alice Smith");
+            MmcListView view = Show(host, "Unassigned Users");
+            host.SelectResults(view.ResultNodes.Single(n => n.DisplayName == "Carol White"));
+
+            host.Invoke(Action(host.SelectionActions, "Sales"));
+
+            Assert.True(Dialogs.Saw("no SIP domain"));
+            Assert.Equal(3, view.ResultNodes.Count);
+            Assert.DoesNotContain("CN=Carol White,CN=Sales", DirectoryText);
+        }
+
+        [Fact]
         public void AssignOffersANewGroupWhenThereIsNone()
         {
             ConsoleHost host = Open();
@@ -201,6 +217,7 @@ namespace OCSCM.Tests
             MmcListView view = Show(host, "Configuration");
 
             Assert.Equal(new[] { "Mail Server IP", "Mail Account Name", "Mail Account Password", "Mail Sender Name" }, Names(view));
+            Assert.Equal(MmcListViewMode.Report, view.Mode);
             Assert.Equal("•••••••••", view.ResultNodes[2].SubItemDisplayNames[0]);
             new ContactManager.ContactManagerProxy().SetItemValue(ContactManager.AdObject.MailSenderName, "Contact Manager");
 

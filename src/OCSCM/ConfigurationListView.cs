@@ -24,7 +24,7 @@ namespace OCSCM
             Columns.Add(new Microsoft.ManagementConsole.MmcListViewColumn("Value", 200));
 
             // List View Mode configuration
-            Mode = Microsoft.ManagementConsole.MmcListViewMode.Icon;
+            Mode = Microsoft.ManagementConsole.MmcListViewMode.Report;
 
             // Specify Properties as standard verb
             SelectionData.EnabledStandardVerbs =

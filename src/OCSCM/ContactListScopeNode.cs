@@ -48,9 +48,9 @@ namespace OCSCM
                                 MmcListViewDescription view = new MmcListViewDescription();
                                 view.DisplayName = "Group (MmcListView)";
                                 view.ViewType = typeof(GrouptListView);
-                                // Unlike the refresh path, SingleSelect is not set, so a group
-                                // created here allows multiple selection in its view.
-                                view.Options = MmcListViewOptions.ExcludeScopeNodes |
+                                // Single-select as on the refresh path, since the group view's
+                                // actions work on one node.
+                                view.Options = MmcListViewOptions.ExcludeScopeNodes | MmcListViewOptions.SingleSelect |
                                     MmcListViewOptions.UsePageSetup;
                                 scope.ViewDescriptions.Add(view);
                                 this.Children.Add(scope);

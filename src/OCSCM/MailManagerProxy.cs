@@ -37,11 +37,10 @@ namespace OCSCM
             }
             catch (Exception)
             {
-                // Failures also return 0, so callers cannot tell success from failure by the code
-                // alone.
+                // Failures return 255, an error already reported.
                 MessageBox.Show("Error in sending notification mail", "OCSCM",
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
-                return 0;
+                return 255;
             }
         }
     }

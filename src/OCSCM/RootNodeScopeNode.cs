@@ -35,8 +35,8 @@ namespace OCSCM
             Children.Clear();
             DisplayName = "OCS Contact Management";
             ImageIndex = 0;
-            // The root only offers the Properties verb.
-            EnabledStandardVerbs = StandardVerbs.Properties;
+            // The root offers the Properties and Refresh verbs.
+            EnabledStandardVerbs = StandardVerbs.Properties | StandardVerbs.Refresh;
 
             // Only members of the built-in Administrators group get any child nodes; everyone else
             // gets the error message view instead.

@@ -34,7 +34,7 @@ namespace OCSCM
             Columns.Add(new MmcListViewColumn("Live Communication Address", 200));
 
             //set the list view mode
-            Mode = MmcListViewMode.LargeIcon;
+            Mode = MmcListViewMode.Report;
 
             //Add refresh action to results page on the right pane
             ModeActionsPaneItems.Add(new Microsoft.ManagementConsole.Action("Refresh", "", -1,"Refresh"));
@@ -105,6 +105,7 @@ namespace OCSCM
 
                         // Add to the group list
                         ocsGroup.ViewDescriptions.Add(listView);
+                        SnapIn.RootNode.Children.OfType<ContactListScopeNode>().Single().Children.Add(ocsGroup);
 
                         //display an information message that group is created successfully.
                         ContactManager.CM.Show("'" + ngf.GroupName + "' is created successfully");
@@ -272,8 +273,14 @@ namespace OCSCM
                             else
                                 break;
                         }
-                        else
+                        else if (lcsDomainAddress.Count == 1)
                             ocsdomainAddress = lcsDomainAddress[0].ToString();
+                        else
+                        {
+                            // With no domain offered no user can be enabled, so the batch stops.
+                            ContactManager.CM.Show("'" + ocsUser.CN + "' can't be enabled, because the OCS server has no SIP domain.");
+                            break;
+                        }
 
 
                         //Enable OCS for this user

@@ -72,10 +72,11 @@ namespace OCSCM.PL
         public void UpdateData(ResultNode configurationNode)
         {
             // For the password, the node shows a fixed mask instead of the entered text, so it
-            // never displays the password; this branch returns before Dirty is cleared.
+            // never displays the password.
             if (_nameLabel.Text == "Mail Account Password")
             {
                 configurationNode.SubItemDisplayNames[0] = "•••••••••";
+                this.configurationPropertyPage.Dirty = false;
                 return;
                     
             }
@@ -126,7 +127,7 @@ namespace OCSCM.PL
             switch (configurationNode)
             {
                 case "Mail Account Name":
-                    if (Regex.IsMatch(configValue, @"\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*"))
+                    if (Regex.IsMatch(configValue, @"^\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*$"))
                     {
                         // An empty error string clears a previous error mark.
                         configurationerrorProvider.SetError(_valueTextbox, "");
@@ -142,12 +143,13 @@ namespace OCSCM.PL
 
                 case "Mail Account Password":
                     configurationerrorProvider.SetError(_valueTextbox, "");
-                    new ContactManagerProxy().SetItemValue(AdObject.MailAccountPassword, configValue);
+                    // The password is stored as entered, with any leading or trailing spaces.
+                    new ContactManagerProxy().SetItemValue(AdObject.MailAccountPassword, _valueTextbox.Text);
                     break;
 
                 case "Mail Server IP":
                     if (Regex.IsMatch(configValue, @"^(?:(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)\.){3}(?:25[0-5]|2[0-4][0-9]|[01]?[0-9][0-9]?)$") ||
-Regex.IsMatch(configValue, @"http(s)?://([\w-]+\.)+[\w-]+(/[\w- ./?%&=]*)?"))
+Regex.IsMatch(configValue, @"^http(s)?://([\w-]+\.)+[\w-]+(/[\w- ./?%&=]*)?$"))
                     {
                         configurationerrorProvider.SetError(_valueTextbox, "");
                         new ContactManagerProxy().SetItemValue(AdObject.MailServerIP, configValue);
