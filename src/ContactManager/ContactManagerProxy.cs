@@ -32,7 +32,7 @@ namespace ContactManager
             }
             // The predicate keeps groups whose OCSUsers is non-null and non-empty, so a group
             // whose member lookup returned null is dropped here.
-            return ocsGroups.FindAll(IsEmpty);
+            return ocsGroups.FindAll(HasUsers);
 
 
         }
@@ -40,7 +40,7 @@ namespace ContactManager
         /// <summary>
         /// Returns true for a group that has members. FindAll uses it to keep groups with members.
         /// </summary>
-        private bool IsEmpty(OCSGroup ocsGroup)
+        private bool HasUsers(OCSGroup ocsGroup)
         {
             return ocsGroup.OCSUsers != null && ocsGroup.OCSUsers.Count > 0;
         }
@@ -81,10 +81,10 @@ namespace ContactManager
                 // Groups with no matching users are left out of the search result entirely.
                 if (ocsUsers!=null && ocsUsers.Count>0)
                     {
-                        OCSGroup ocsGroup2 = new OCSGroup(ocsGroup.Name);
-                        ocsGroup2.OCSUsers = ocsUsers;
+                        OCSGroup ocsSearchGroup = new OCSGroup(ocsGroup.Name);
+                        ocsSearchGroup.OCSUsers = ocsUsers;
 
-                        ocsSearchGroups.Add(ocsGroup2);
+                        ocsSearchGroups.Add(ocsSearchGroup);
                     }
             
             }
@@ -201,7 +201,7 @@ namespace ContactManager
         public List<OCSUser> GetContactListGroupUsers(string groupName, bool checkValidUser)
         {
             //AD Method
-            SearchResultCollection searchResults = new ADProxy().GeContactListGroupUsers(groupName);
+            SearchResultCollection searchResults = new ADProxy().GetContactListGroupUsers(groupName);
             if (searchResults == null || searchResults.Count == 0)
                 return null;
 
@@ -261,7 +261,7 @@ namespace ContactManager
         /// </summary>
         public int GetContactListGroupUsersCount(string groupName)
         {
-            SearchResultCollection searchResults = new ADProxy().GeContactListGroupUsers(groupName);
+            SearchResultCollection searchResults = new ADProxy().GetContactListGroupUsers(groupName);
             if (searchResults == null) return 0;
             return searchResults.Count;
         }
@@ -518,12 +518,12 @@ namespace ContactManager
                 int numberOfExceptionGroupMembers = 0;
                 // groupNo is reused across members. CreateGroup receives it by ref and overwrites
                 // it for each member before NewAddContact uses it.
-                foreach (OCSUser userM in groupMembers)
+                foreach (OCSUser member in groupMembers)
                 {
-                    byte errorNo = new OCSProxy().CreateGroup(ref groupNo, newGroup, userM.UserInstanceID);
+                    byte errorNo = new OCSProxy().CreateGroup(ref groupNo, newGroup, member.UserInstanceID);
                     if (errorNo == 0)
                     {
-                        errorNo = new OCSProxy().NewAddContact(userM.UserInstanceID, userInfo.Sip, groupNo);
+                        errorNo = new OCSProxy().NewAddContact(member.UserInstanceID, userInfo.Sip, groupNo);
                         if (errorNo == 0)
                         {
                             continue;
@@ -846,7 +846,7 @@ namespace ContactManager
         {
             //AD Method
             ArrayList pools = new ArrayList();
-            foreach (SearchResult searchResult in AdObjects.ServerPoolsPath)
+            foreach (SearchResult searchResult in AdObjects.ServerPools)
             {
                 pools.Add(searchResult.GetDirectoryEntry().Name.Remove(0,3));
             }
@@ -974,10 +974,10 @@ namespace ContactManager
             new OCSProxy().AddContact(UserInstanceID, contactSIP, groupID);
         }
 
-        public bool DeleteOCSUserContacts(string userInstaceID)
+        public bool DeleteOCSUserContacts(string userInstanceID)
         {
 
-            return new OCSProxy().DeleteContacts(userInstaceID);
+            return new OCSProxy().DeleteContacts(userInstanceID);
         }
         public bool DeleteOCSUserGroups(string UserInstanceID)
         {

@@ -101,14 +101,14 @@ namespace OCSCM
                 return;
             foreach (var item in configData)
             {
-                Microsoft.ManagementConsole.ResultNode service = new Microsoft.ManagementConsole.ResultNode();
-                service.DisplayName = item.Key;
-                service.ImageIndex = 7;
+                Microsoft.ManagementConsole.ResultNode configurationNode = new Microsoft.ManagementConsole.ResultNode();
+                configurationNode.DisplayName = item.Key;
+                configurationNode.ImageIndex = 7;
                 if (item.Key == "Mail Account Password" && item.Value.Length >0)
-                    service.SubItemDisplayNames.Add("•••••••••");
+                    configurationNode.SubItemDisplayNames.Add("•••••••••");
                 else
-                service.SubItemDisplayNames.Add(item.Value);
-                ResultNodes.Add(service);
+                configurationNode.SubItemDisplayNames.Add(item.Value);
+                ResultNodes.Add(configurationNode);
             }
 
         }

@@ -72,20 +72,20 @@ namespace OCSCM
         {
             base.OnRefresh(status);
 
-            ContactManager.ContactManagerProxy pr = new ContactManager.ContactManagerProxy();
+            ContactManager.ContactManagerProxy proxy = new ContactManager.ContactManagerProxy();
             ((CollectionBase)this.Children).Clear();
 
-            if (pr.ValidateDomain() == false) return;
+            if (proxy.ValidateDomain() == false) return;
 
-            System.Collections.Generic.List<ContactManager.OCSGroup> ls = new ContactManager.ContactManagerProxy().GetContactListGroups();
+            System.Collections.Generic.List<ContactManager.OCSGroup> groups = new ContactManager.ContactManagerProxy().GetContactListGroups();
 
             // A null or empty group list both lead to the "Contact List is Empty" message.
-            if (ls != null && ls.Count > 0)
+            if (groups != null && groups.Count > 0)
             {
-                foreach (ContactManager.OCSGroup gg in ls)
+                foreach (ContactManager.OCSGroup group in groups)
                 {
                     ActionGroupScopeNode scope = new ActionGroupScopeNode();
-                    scope.DisplayName = gg.Name;
+                    scope.DisplayName = group.Name;
                     scope.ImageIndex = 2;
                     scope.SelectedImageIndex = 2;
                     scope.Tag = 0;

@@ -23,19 +23,19 @@ namespace OCSCM
         {
             base.OnShow();
 
-            ContactManager.ContactManagerProxy pr = new ContactManager.ContactManagerProxy();
+            ContactManager.ContactManagerProxy proxy = new ContactManager.ContactManagerProxy();
             ((CollectionBase)ScopeNode.Children).Clear();
 
-            if (pr.ValidateDomain() == false) return;
+            if (proxy.ValidateDomain() == false) return;
 
-            System.Collections.Generic.List<ContactManager.OCSGroup> ls = new ContactManager.ContactManagerProxy().GetContactListGroups();
+            System.Collections.Generic.List<ContactManager.OCSGroup> groups = new ContactManager.ContactManagerProxy().GetContactListGroups();
 
-            if (ls != null && ls.Count > 0)
+            if (groups != null && groups.Count > 0)
             {
-                foreach (ContactManager.OCSGroup gg in ls)
+                foreach (ContactManager.OCSGroup group in groups)
                 {
                     ActionGroupScopeNode scope = new ActionGroupScopeNode();
-                    scope.DisplayName = gg.Name;
+                    scope.DisplayName = group.Name;
                     scope.ImageIndex = 2;
                     scope.SelectedImageIndex = 2;
                     // Tag 0 and image index 2 match the nodes built by ContactListScopeNode, so

@@ -132,19 +132,19 @@ namespace OCSCM
 
 
                     // Stops with no message when the user details or instance ID cannot be found.
-                    ContactManager.OCSUser ocsUser1 = cmp.GetUserDetails(ocsname);
-                    if (ocsUser1 == null)
+                    ContactManager.OCSUser userDetails = cmp.GetUserDetails(ocsname);
+                    if (userDetails == null)
                         return;
                     // get ocs user id 
-                    string UserInstanceID = cmp.GetUserInstanceID(ocsUser1.Sip);
-                        if(UserInstanceID==null)
+                    string userInstanceID = cmp.GetUserInstanceID(userDetails.Sip);
+                        if(userInstanceID==null)
                             return;
                     // Delete current ocs user contact list and grouplist
-                    if(!cmp.DeleteOCSUserContacts(UserInstanceID))
+                    if(!cmp.DeleteOCSUserContacts(userInstanceID))
                         return;
                     // Groups are deleted after contacts and before the new list is assigned. Each
                     // step stops the chain if it fails.
-                    if(!cmp.DeleteOCSUserGroups(UserInstanceID))
+                    if(!cmp.DeleteOCSUserGroups(userInstanceID))
                         return;
 
                     //reassign contactlist for the OCS user
@@ -231,9 +231,9 @@ namespace OCSCM
                 return;
 
             // get group users from AD using  ocscm.Library
-            List<OCSUser> GroupUsers = cmp.GetContactListGroupUsers(ScopeNode.DisplayName, true);
+            List<OCSUser> groupUsers = cmp.GetContactListGroupUsers(ScopeNode.DisplayName, true);
             // A null or empty result leaves the pane empty, because it was cleared at the start.
-            if (GroupUsers == null || GroupUsers.Count == 0)
+            if (groupUsers == null || groupUsers.Count == 0)
                 return;
 
             // Clear the ResultNodes collection.
@@ -241,7 +241,7 @@ namespace OCSCM
 
             // Create the result nodes using users in this group.
             ResultNode resultNode;
-            foreach (OCSUser ocsUser in GroupUsers)
+            foreach (OCSUser ocsUser in groupUsers)
             {
                 resultNode = new ResultNode();
                 resultNode.DisplayName = ocsUser.CN;

@@ -134,7 +134,7 @@ namespace OCSCM
         /// </summary>
         private bool ValidateUser()
         {
-            WindowsPrincipal wp = null;
+            WindowsPrincipal principal = null;
             try
             {
                 AppDomain domain = AppDomain.CurrentDomain;
@@ -143,13 +143,13 @@ namespace OCSCM
                 domain.SetPrincipalPolicy(PrincipalPolicy.WindowsPrincipal);
                 WindowsIdentity.GetCurrent();
 
-                wp = Thread.CurrentPrincipal as System.Security.Principal.WindowsPrincipal;
+                principal = Thread.CurrentPrincipal as System.Security.Principal.WindowsPrincipal;
 
                 // Here we are getting domain of current user
                 string myDomain = Environment.UserDomainName;
                 
                 // Check whether the user belongs to the Administrators group
-                Boolean myIsInRole1 = wp.IsInRole(WindowsBuiltInRole.Administrator);
+                Boolean myIsInRole1 = principal.IsInRole(WindowsBuiltInRole.Administrator);
                 return myIsInRole1;
             }
             catch (System.Security.SecurityException)

@@ -150,18 +150,18 @@ namespace OCSCM
         private void GetData()
         {
             // Get list of unmanaged users from the AD using collection of custom object which defines all user properties (ocscm.library)
-            List<OCSUser> UnManagedUsers = new ContactManagerProxy().GetUnManagedUsers();
+            List<OCSUser> unManagedUsers = new ContactManagerProxy().GetUnManagedUsers();
 
             //If error or no users , stop the function ;
-            if (UnManagedUsers == null || UnManagedUsers.Count == 0)
+            if (unManagedUsers == null || unManagedUsers.Count == 0)
                 return;
 
 
-            DescriptionBarText = UnManagedUsers.Count.ToString() + " users";
+            DescriptionBarText = unManagedUsers.Count.ToString() + " users";
 
             // Create the result nodes using users
             ResultNode resultNode;
-            foreach (OCSUser ocsUser in UnManagedUsers)
+            foreach (OCSUser ocsUser in unManagedUsers)
             {
                 resultNode = new ResultNode();
                 resultNode.Tag = ocsUser;
@@ -182,20 +182,20 @@ namespace OCSCM
         {
             // Group actions use the tag GroupName and their display name is the group; when no
             // groups exist, a single New Group action is offered in their place.
-            ActionGroup users = new ActionGroup("Assign", " Assign AD User to Contact List Group", 9);
-            List<OCSGroup> groupUsers = new ContactManagerProxy().GetContactListGroups();
-            if (groupUsers != null && groupUsers.Count > 0)
+            ActionGroup assign = new ActionGroup("Assign", " Assign AD User to Contact List Group", 9);
+            List<OCSGroup> groups = new ContactManagerProxy().GetContactListGroups();
+            if (groups != null && groups.Count > 0)
             {
-                foreach (OCSGroup ocsGroup in groupUsers)
+                foreach (OCSGroup ocsGroup in groups)
                 {
-                    users.Items.Add(new Microsoft.ManagementConsole.Action(ocsGroup.Name, "", -1, "GroupName"));
+                    assign.Items.Add(new Microsoft.ManagementConsole.Action(ocsGroup.Name, "", -1, "GroupName"));
                 }
             }
             else
             {
-                users.Items.Add(new Microsoft.ManagementConsole.Action("New Group", "", -1, "NewGroup"));
+                assign.Items.Add(new Microsoft.ManagementConsole.Action("New Group", "", -1, "NewGroup"));
             }
-            return users;
+            return assign;
 
 
         }
@@ -245,9 +245,9 @@ namespace OCSCM
 
                 OCSUser ocsUser = (OCSUser)node.Tag;
 
-                // Both values are reset for each user; the handle is filled in by EnableOCSUser.
+                // Both values are reset for each user; the SIP address is filled in by EnableOCSUser.
                 string ocsdomainAddress = "";
-                string randomOcsUserHandle = "";
+                string sip = "";
              
 
                     // if the selected user contact is already enabled dont enter this loop as => enable user add ocs contact, remove user's contact list, assign groups to selected users
@@ -284,7 +284,7 @@ namespace OCSCM
 
 
                         //Enable OCS for this user
-                        if(!(cmp.EnableOCSUser(ref ocsUser,ref randomOcsUserHandle,"", ocsdomainAddress)))
+                        if(!(cmp.EnableOCSUser(ref ocsUser,ref sip,"", ocsdomainAddress)))
                         {
                             // A failed enable skips only this user and the loop goes on.
                             ContactManager.CM.Show("'" + ocsUser.CN + "' is not found , Please refresh unmanaged users data and try again.");

@@ -268,10 +268,10 @@ namespace DAL.AD
             return FindAll(AdObjects.PublicContactListPath, "(&(objectClass=container))", SearchScope.OneLevel);
 
         }
-        public SearchResultCollection GeContactListGroupUsers(string groupName)
+        public SearchResultCollection GetContactListGroupUsers(string groupName)
         {
-            string useCN = AdObjects.PublicContactListPath.Insert(7, "CN=" + groupName + ",");
-            return FindAll(useCN, "(&(objectClass=container))", SearchScope.OneLevel);
+            string groupPath = AdObjects.PublicContactListPath.Insert(7, "CN=" + groupName + ",");
+            return FindAll(groupPath, "(&(objectClass=container))", SearchScope.OneLevel);
         }
         public SearchResultCollection GetContactListUsers()
         {

@@ -262,7 +262,7 @@ namespace DAL.AD
         /// <summary>
         /// Gets the Ocs Servers path
         /// </summary>
-        public static System.DirectoryServices.SearchResultCollection ServerPoolsPath
+        public static System.DirectoryServices.SearchResultCollection ServerPools
         {
             get
             {
@@ -288,7 +288,7 @@ namespace DAL.AD
         {
             get
             {
-                System.DirectoryServices.SearchResultCollection serverPools = AdObjects.ServerPoolsPath;
+                System.DirectoryServices.SearchResultCollection serverPools = AdObjects.ServerPools;
                 if (serverPools == null)
                 {
                     return null;
@@ -329,15 +329,15 @@ namespace DAL.AD
             }
             catch (System.Runtime.InteropServices.COMException ex)
             {
-                ADProxy adHealper = new ADProxy();
-                adHealper.HandleException(ex);
+                ADProxy adProxy = new ADProxy();
+                adProxy.HandleException(ex);
                 return false;
             }
         }
 
         public static bool GetPoolName()
         {
-            System.DirectoryServices.SearchResultCollection serverPools = AdObjects.ServerPoolsPath;
+            System.DirectoryServices.SearchResultCollection serverPools = AdObjects.ServerPools;
             if (serverPools == null)
             {
                 _firstServerPoolName = null;

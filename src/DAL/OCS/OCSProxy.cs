@@ -31,9 +31,9 @@ namespace DAL.OCS
                 moc = (new ManagementObjectSearcher(AdObjects.FirstServerPoolName,
                     "SELECT * FROM MSFT_SIPESUserSetting WHERE PrimaryURI = '" + EscapeWql(sip) + "'")).Get();
 
-                foreach (ManagementObject _mo in moc)
+                foreach (ManagementObject mo in moc)
                 {
-                    return _mo["InstanceID"].ToString();
+                    return mo["InstanceID"].ToString();
                 }
             }
             catch (Exception excp)
@@ -98,13 +98,13 @@ namespace DAL.OCS
             ManagementObject groupObject = classInstance.CreateInstance();
             groupObject["Name"] = groupName;
             groupObject["UserInstanceID"] = userInstanceID;
-            PutOptions o = new PutOptions();
+            PutOptions putOptions = new PutOptions();
             // CreateOnly makes Put fail rather than overwrite if the instance already exists.
-            o.Type = PutType.CreateOnly;
+            putOptions.Type = PutType.CreateOnly;
 
             try
             {
-                groupObject.Put(o);
+                groupObject.Put(putOptions);
                 // The new GroupID is only known by re-querying after Put, so the same searcher is
                 // run again.
                 objCollection = objSearcher.Get();
@@ -158,12 +158,12 @@ namespace DAL.OCS
             ManagementObject groupObject = classInstance.CreateInstance();
             groupObject["Name"] = groupName;
             groupObject["UserInstanceID"] = userInstanceID;
-            PutOptions o = new PutOptions();
-            o.Type = PutType.CreateOnly;
+            PutOptions putOptions = new PutOptions();
+            putOptions.Type = PutType.CreateOnly;
 
             try
             {
-                groupObject.Put(o);
+                groupObject.Put(putOptions);
                 objCollection = objSearcher.Get();
                 foreach (ManagementObject obj in objCollection)
                 {
@@ -193,12 +193,12 @@ namespace DAL.OCS
                 ManagementObjectCollection objCollection = new ManagementObjectSearcher(AdObjects.FirstServerPoolName,
                     "SELECT * FROM MSFT_SIPESUserContactData WHERE UserInstanceID = '" + EscapeWql(UserInstanceID) + "'").Get();
 
-                foreach (ManagementObject mossb in objCollection)
+                foreach (ManagementObject contact in objCollection)
                 {
                     // ToLower uses the current culture, so the match can differ between locales.
-                    if (mossb["SIPURI"].ToString().ToLower() == SIPURI.ToLower())
+                    if (contact["SIPURI"].ToString().ToLower() == SIPURI.ToLower())
                     {
-                        mossb.Delete();
+                        contact.Delete();
                     }
                 }
                 return true;
@@ -369,7 +369,7 @@ namespace DAL.OCS
         /// </summary>
         public ArrayList GetLCSDomainsAddress()
         {
-            ArrayList ar = new ArrayList();
+            ArrayList domainAddresses = new ArrayList();
             try
             {
                 string query = "SELECT * FROM MSFT_SIPDomainData";
@@ -384,21 +384,21 @@ namespace DAL.OCS
                         // "True" counts.
                         if (obj["DefaultDomain"].ToString() == "True")
                         {
-                            ar.Add(obj["Address"].ToString());
+                            domainAddresses.Add(obj["Address"].ToString());
                         }
                     }
                     else
                     {
-                        ar.Add(obj["Address"].ToString());
+                        domainAddresses.Add(obj["Address"].ToString());
                     }
                 }
 
-                return ar;
+                return domainAddresses;
             }
             catch (Exception excp)
             {
                 HandleException(excp);
-                return ar;
+                return domainAddresses;
             }
 
         }

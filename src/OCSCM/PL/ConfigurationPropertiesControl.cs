@@ -111,10 +111,10 @@ namespace OCSCM.PL
         /// <summary>
         /// Validates the entered configuration value and stores it when valid.
         /// </summary>
-        /// <param name="configurationNode">Name of the configuration value to be validated</param>
+        /// <param name="configurationName">Name of the configuration value to be validated</param>
         /// <returns>return true if validates successfully false if not.</returns>
         /// 
-        public bool ValidateResultNode(string configurationNode)
+        public bool ValidateResultNode(string configurationName)
         {
             // Trimmed so leading or trailing spaces do not fail the patterns; an empty value
             // passes without being stored.
@@ -124,7 +124,7 @@ namespace OCSCM.PL
                 return true;
             }
 
-            switch (configurationNode)
+            switch (configurationName)
             {
                 case "Mail Account Name":
                     if (Regex.IsMatch(configValue, @"^\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*$"))

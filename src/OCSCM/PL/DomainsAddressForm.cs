@@ -16,7 +16,7 @@ namespace OCSCM.PL
 
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.ComboBox LCSDomainAddresscomboBox;
-        private System.Windows.Forms.Label _groupNameTextBox;
+        private System.Windows.Forms.Label _domainAddressLabel;
         private System.Windows.Forms.Button _cancelButton;
         private System.Windows.Forms.Button _okButton;
 
@@ -114,7 +114,7 @@ namespace OCSCM.PL
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(EnableOCSUserForm));
             this.LCSDomainAddresscomboBox = new System.Windows.Forms.ComboBox();
-            this._groupNameTextBox = new System.Windows.Forms.Label();
+            this._domainAddressLabel = new System.Windows.Forms.Label();
             this._cancelButton = new System.Windows.Forms.Button();
             this._okButton = new System.Windows.Forms.Button();
             this.SuspendLayout();
@@ -128,14 +128,14 @@ namespace OCSCM.PL
             this.LCSDomainAddresscomboBox.Size = new System.Drawing.Size(255, 21);
             this.LCSDomainAddresscomboBox.TabIndex = 8;
             // 
-            // _groupNameTextBox
+            // _domainAddressLabel
             // 
-            this._groupNameTextBox.AutoSize = true;
-            this._groupNameTextBox.Location = new System.Drawing.Point(11, 16);
-            this._groupNameTextBox.Name = "_groupNameTextBox";
-            this._groupNameTextBox.Size = new System.Drawing.Size(110, 13);
-            this._groupNameTextBox.TabIndex = 7;
-            this._groupNameTextBox.Text = "LCS Domain Address:";
+            this._domainAddressLabel.AutoSize = true;
+            this._domainAddressLabel.Location = new System.Drawing.Point(11, 16);
+            this._domainAddressLabel.Name = "_domainAddressLabel";
+            this._domainAddressLabel.Size = new System.Drawing.Size(110, 13);
+            this._domainAddressLabel.TabIndex = 7;
+            this._domainAddressLabel.Text = "LCS Domain Address:";
             // 
             // _cancelButton
             // 
@@ -163,7 +163,7 @@ namespace OCSCM.PL
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(382, 78);
             this.Controls.Add(this.LCSDomainAddresscomboBox);
-            this.Controls.Add(this._groupNameTextBox);
+            this.Controls.Add(this._domainAddressLabel);
             this.Controls.Add(this._cancelButton);
             this.Controls.Add(this._okButton);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));

@@ -18,7 +18,7 @@ namespace OCSCM.PL
         private System.Windows.Forms.TextBox _newGroupTextBox;
         private System.Windows.Forms.Button _okButton;
         private System.Windows.Forms.Button _cancelButton;
-        private System.Windows.Forms.Label _groupNameTextBox;
+        private System.Windows.Forms.Label _groupNameLabel;
 
         #endregion
 
@@ -65,7 +65,7 @@ namespace OCSCM.PL
         /// Validates the trimmed name, enforces the group limit and duplicates, then adds; the form
         /// closes with OK only if AddGroup returns true.
         /// </summary>
-        private void button1_Click(object sender, EventArgs e)
+        private void _okButton_Click(object sender, EventArgs e)
         {
             this.Cursor = Cursors.WaitCursor;
             _groupName = _newGroupTextBox.Text.Trim();
@@ -152,7 +152,7 @@ namespace OCSCM.PL
             this._newGroupTextBox = new System.Windows.Forms.TextBox();
             this._okButton = new System.Windows.Forms.Button();
             this._cancelButton = new System.Windows.Forms.Button();
-            this._groupNameTextBox = new System.Windows.Forms.Label();
+            this._groupNameLabel = new System.Windows.Forms.Label();
             this.SuspendLayout();
             // 
             // _newGroupTextBox
@@ -172,7 +172,7 @@ namespace OCSCM.PL
             this._okButton.TabIndex = 1;
             this._okButton.Text = "&Ok";
             this._okButton.UseVisualStyleBackColor = true;
-            this._okButton.Click += new System.EventHandler(this.button1_Click);
+            this._okButton.Click += new System.EventHandler(this._okButton_Click);
             // 
             // _cancelButton
             // 
@@ -185,14 +185,14 @@ namespace OCSCM.PL
             this._cancelButton.UseVisualStyleBackColor = true;
             this._cancelButton.Click += new System.EventHandler(this._cancelButton_Click);
             // 
-            // _groupNameTextBox
+            // _groupNameLabel
             // 
-            this._groupNameTextBox.AutoSize = true;
-            this._groupNameTextBox.Location = new System.Drawing.Point(6, 21);
-            this._groupNameTextBox.Name = "_groupNameTextBox";
-            this._groupNameTextBox.Size = new System.Drawing.Size(68, 13);
-            this._groupNameTextBox.TabIndex = 3;
-            this._groupNameTextBox.Text = "Group name:";
+            this._groupNameLabel.AutoSize = true;
+            this._groupNameLabel.Location = new System.Drawing.Point(6, 21);
+            this._groupNameLabel.Name = "_groupNameLabel";
+            this._groupNameLabel.Size = new System.Drawing.Size(68, 13);
+            this._groupNameLabel.TabIndex = 3;
+            this._groupNameLabel.Text = "Group name:";
             // 
             // NewGroupForm
             // 
@@ -201,7 +201,7 @@ namespace OCSCM.PL
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.CancelButton = this._cancelButton;
             this.ClientSize = new System.Drawing.Size(382, 78);
-            this.Controls.Add(this._groupNameTextBox);
+            this.Controls.Add(this._groupNameLabel);
             this.Controls.Add(this._cancelButton);
             this.Controls.Add(this._okButton);
             this.Controls.Add(this._newGroupTextBox);
