@@ -331,7 +331,7 @@ namespace ContactManager
                 if (searchResult.Properties["msRTCSIP-UserEnabled"] != null && searchResult.Properties["msRTCSIP-UserEnabled"].Count > 0)
                 {
                     // Only the exact string "True" counts as enabled.
-                    ocsUser.OCSEnable = searchResult.Properties["msRTCSIP-UserEnabled"][0].ToString() == "True" ? true : false;
+                    ocsUser.OCSEnable = searchResult.Properties["msRTCSIP-UserEnabled"][0].ToString() == "True";
                 }
             }
 
@@ -344,7 +344,7 @@ namespace ContactManager
             {
                 // Bit 2 of userAccountControl is the directory's account-disabled flag. For
                 // example, 514 (512 | 2) gives Enable false and 512 gives Enable true.
-                ocsUser.Enable = (((int)(searchResult.Properties["userAccountControl"][0])) & 2) == 2 ? false : true;
+                ocsUser.Enable = (((int)(searchResult.Properties["userAccountControl"][0])) & 2) != 2;
             }
 
             return ocsUser;
@@ -456,7 +456,7 @@ namespace ContactManager
                     ocsUser.Sip = searchResult.Properties["msRTCSIP-PrimaryUserAddress"][0].ToString();
                     if (searchResult.Properties["msRTCSIP-UserEnabled"] != null && searchResult.Properties["msRTCSIP-UserEnabled"].Count > 0)
                     {
-                        ocsUser.OCSEnable = searchResult.Properties["msRTCSIP-UserEnabled"][0].ToString() == "True" ? true : false;
+                        ocsUser.OCSEnable = searchResult.Properties["msRTCSIP-UserEnabled"][0].ToString() == "True";
                     }
                 }
                 if (searchResult.Properties["displayName"] != null && searchResult.Properties["displayName"].Count > 0)

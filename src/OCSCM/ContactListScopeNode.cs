@@ -36,8 +36,6 @@ namespace OCSCM
                         // here, and the success message is shown unconditionally.
                         if (SnapIn.Console.ShowDialog(newGroup) == System.Windows.Forms.DialogResult.OK)
                         {
-                            ContactManagerProxy con = new ContactManagerProxy();
-
                                 ActionGroupScopeNode scope = new ActionGroupScopeNode();
                                 scope.DisplayName = newGroup.GroupName;
                                 scope.ImageIndex = 2;
@@ -73,7 +71,7 @@ namespace OCSCM
             base.OnRefresh(status);
 
             ContactManager.ContactManagerProxy proxy = new ContactManager.ContactManagerProxy();
-            ((CollectionBase)this.Children).Clear();
+            this.Children.Clear();
 
             if (proxy.ValidateDomain() == false) return;
 

@@ -24,7 +24,7 @@ namespace OCSCM
             base.OnShow();
 
             ContactManager.ContactManagerProxy proxy = new ContactManager.ContactManagerProxy();
-            ((CollectionBase)ScopeNode.Children).Clear();
+            ScopeNode.Children.Clear();
 
             if (proxy.ValidateDomain() == false) return;
 
@@ -71,8 +71,6 @@ namespace OCSCM
                 SelectionData.Clear();
                 return;
             }
-
-            string g = ResultNodes.ToString();
         }
         protected override void OnAction(Microsoft.ManagementConsole.Action action, AsyncStatus status)
         {

@@ -145,12 +145,8 @@ namespace OCSCM
 
                 principal = Thread.CurrentPrincipal as System.Security.Principal.WindowsPrincipal;
 
-                // Here we are getting domain of current user
-                string myDomain = Environment.UserDomainName;
-                
                 // Check whether the user belongs to the Administrators group
-                Boolean myIsInRole1 = principal.IsInRole(WindowsBuiltInRole.Administrator);
-                return myIsInRole1;
+                return principal.IsInRole(WindowsBuiltInRole.Administrator);
             }
             catch (System.Security.SecurityException)
             {

@@ -76,7 +76,7 @@ namespace OCSCM
             {
                 case "GroupName":
                     // The clicked action's display name is taken as the target group name.
-                    Assign(((ActionsPaneExtendedItem)action).DisplayName.ToString());
+                    Assign(action.DisplayName);
                     break;
                 case "NewGroup":
 

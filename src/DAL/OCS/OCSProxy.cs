@@ -422,7 +422,7 @@ namespace DAL.OCS
             }
             catch (Exception excp)
             {
-                return NewHandleException(excp);;
+                return NewHandleException(excp);
             }
         }
         /// <summary>
@@ -431,9 +431,6 @@ namespace DAL.OCS
         /// </summary>
         public byte GetGroupNo(string groupName, string userInstanceID)
         {
-            ManagementClass classInstance = new ManagementClass(AdObjects.FirstServerPoolName,
-                  "MSFT_SIPESUserContactGroupData", null);
-
             string query = "SELECT * FROM MSFT_SIPESUserContactGroupData WHERE (UserInstanceID = '" + EscapeWql(userInstanceID) + "')";
             ManagementObjectSearcher objSearcher = new ManagementObjectSearcher(AdObjects.FirstServerPoolName, query);
             ManagementObjectCollection objCollection;
@@ -501,7 +498,7 @@ namespace DAL.OCS
             }
             else
             {
-                return (byte)InternalErroCodes.OPERATION_NOT_EXECUTABLE; ;//"Error in executing this operation , please try agin"
+                return (byte)InternalErroCodes.OPERATION_NOT_EXECUTABLE;//"Error in executing this operation , please try agin"
             }
         }
         /// <summary>

@@ -76,7 +76,7 @@ namespace OCSCM.PL
         /// </summary>
         private void _okButton_Click(object sender, EventArgs e)
         {
-            this._LCSdomainAddress = LCSDomainAddresscomboBox.Text.ToString();
+            this._LCSdomainAddress = LCSDomainAddresscomboBox.Text;
             this.DialogResult = DialogResult.OK;
             this.Close();
         }
@@ -85,8 +85,7 @@ namespace OCSCM.PL
         {
             ContactManagerProxy contactManager = new ContactManagerProxy();
 
-            ArrayList LCSdomainAddress = new ArrayList();
-            LCSdomainAddress = contactManager.GetLCSDomainsAddress();
+            ArrayList LCSdomainAddress = contactManager.GetLCSDomainsAddress();
             // Binding replaces the items with the list returned by the proxy.
             LCSDomainAddresscomboBox.DataSource = LCSdomainAddress;
 
