@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DAL.AD;
+using DAL.Base;
 using System.DirectoryServices;
 using DAL.OCS;
 using System.Windows.Forms;
@@ -538,7 +539,7 @@ namespace ContactManager
                         }
                     }
                     //That means this group conatins 200 contact (don't add a new user)
-                    else if (errorNo == 40)
+                    else if (errorNo == (byte)InternalErroCodes.ERROR_NO_MAX_NUMBER_OF_GROUPS)
                     {
                         // Members that hit this limit are counted and skipped, and the move still
                         // goes ahead.
@@ -1101,7 +1102,7 @@ namespace ContactManager
                                 }
                             }
                             //That means this group conatins 200 contact (don't add a new user)
-                            else if (errorNo == 40)
+                            else if (errorNo == (byte)InternalErroCodes.ERROR_NO_MAX_NUMBER_OF_GROUPS)
                             {
                                 numberOfExceptionGroupMembers=numberOfExceptionGroupMembers+1;
                                 continue;
@@ -1141,12 +1142,12 @@ namespace ContactManager
         {
             if (trialNo > 0)
             {
-                if (errorNo == 10 || errorNo == 110)
+                if (errorNo == (byte)InternalErroCodes.ERROR_OCS_SERVER_DOESNOT_EXIST || errorNo == (byte)InternalErroCodes.ERROR_TEMPORAR_AVAILABILITY)
                 {
                     MessageBox.Show("During operation OCS service become unavaiable.\nPlease check it and try again", "OCS Contact Manager", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
 
                 }
-                else if (errorNo == 30)
+                else if (errorNo == (byte)InternalErroCodes.ERROR_CREATING_CONTACT_GROUP)
                 {
                     MessageBox.Show("Error in creating group for this user during assign operation server become unavaiable.\nPlease try again", "OCS Contact Manager", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
 
@@ -1154,12 +1155,12 @@ namespace ContactManager
             }
             else
             {
-                if (errorNo == 10 || errorNo == 110)
+                if (errorNo == (byte)InternalErroCodes.ERROR_OCS_SERVER_DOESNOT_EXIST || errorNo == (byte)InternalErroCodes.ERROR_TEMPORAR_AVAILABILITY)
                 {
                     MessageBox.Show("OCS service may be temporarily unavaiable ,Please check it and try again", "OCS Contact Manager", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
 
                 }
-                else if (errorNo == 30)
+                else if (errorNo == (byte)InternalErroCodes.ERROR_CREATING_CONTACT_GROUP)
                 {
                     MessageBox.Show("Error in creating group for this user ,Please try later", "OCS Contact Manager", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
 
@@ -1190,7 +1191,7 @@ namespace ContactManager
             else if (opNo == 255)
                 return false;
             //Service is unavaiable
-            else if (opNo == 10 || opNo==110)
+            else if (opNo == (byte)InternalErroCodes.ERROR_OCS_SERVER_DOESNOT_EXIST || opNo == (byte)InternalErroCodes.ERROR_TEMPORAR_AVAILABILITY)
             {
 
                MessageBox.Show("OCS service is unavaiable ,Please try again.\nIf the problem persists,please contact your system administrator", "OCS Contact Manager", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);

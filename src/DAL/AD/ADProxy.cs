@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.DirectoryServices;
 
 using System.Windows.Forms;
+using ContactManager;
 namespace DAL.AD
 {
     public class ADProxy
@@ -201,27 +202,27 @@ namespace DAL.AD
             string configurationItemPath = "";
             switch (item)
             {
-                case 1: //Public contact lst
+                case (byte)AdObject.PublicContactList:
                     configurationItem = AdObjects.PublicContactList;
                     configurationItemPath = AdObjects.PublicContactListPath;
                     break;
-                case 2://Configurations
+                case (byte)AdObject.ConfigurationValues:
                     configurationItem = AdObjects.ConfigurationValues;
                     configurationItemPath = AdObjects.ConfigurationValuesPath;
                     break;
-                case 3: //Mail Account Name
+                case (byte)AdObject.MailAccountName:
                     configurationItem = AdObjects.MailAccountName;
                     configurationItemPath = AdObjects.MailAccountNamePath;
                     break;
-                case 4: //Mail Account Password
+                case (byte)AdObject.MailAccountPassword:
                     configurationItem = AdObjects.MailAccountPassword;
                     configurationItemPath = AdObjects.MailAccountPasswordPath;
                     break;
-                case 5: //Mail Sender Name
+                case (byte)AdObject.MailSenderName:
                     configurationItem = AdObjects.MailSenderName;
                     configurationItemPath = AdObjects.MailSenderNamePath;
                     break;
-                case 6: //Mail Server IP
+                case (byte)AdObject.MailServerIP:
                     configurationItem = AdObjects.MailServerIP;
                     configurationItemPath = AdObjects.MailServerIPPath;
                     break;
